@@ -838,6 +838,7 @@ internal sealed class _SmallBasicProgram {
         if ((Controls.LastClickedButton == moveuplevelbtn)) {
             if ((performinglevelaction != 1)) {
                 performinglevelaction = 1;
+                saveleveldatatoarray();
                 levelnr = LDControls.ComboBoxGetSelected(levelnrbox);
                 if ((levelnr == 1)) {
                     FCDialogs.T_InformationDialogTitle = "SB-Maze Level Editor";
@@ -867,6 +868,7 @@ internal sealed class _SmallBasicProgram {
         if ((Controls.LastClickedButton == movedownlevelbtn)) {
             if ((performinglevelaction != 1)) {
                 performinglevelaction = 1;
+                saveleveldatatoarray();
                 levelnr = LDControls.ComboBoxGetSelected(levelnrbox);
                 if ((levelnr == levelcount)) {
                     FCDialogs.T_InformationDialogTitle = "SB-Maze Level Editor";

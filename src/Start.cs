@@ -1,0 +1,4 @@
+static class Start {
+    [System.STAThread]
+    static void Main() => _SmallBasicProgram._Main();
+}
