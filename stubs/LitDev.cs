@@ -42,8 +42,7 @@ namespace LitDev {
         public static Primitive ShowErrors { set { } }
         public static Primitive ShowNoShapeErrors { set { } }
         public static Primitive ShowFileErrors { set { } }
-        public static Primitive IsNumber(Primitive text) =>
-            double.TryParse(text.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out _);
+        public static Primitive IsNumber(Primitive text) => text.ToString() != "" && text.IsNumber;
     }
 
     public static class LDShapes {

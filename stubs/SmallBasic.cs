@@ -126,10 +126,11 @@ namespace Microsoft.SmallBasic.Library {
             Sb.Buttons = e.Button;
             if (down) { last = null; at = e.Location; }
             if (e.Button == MouseButtons.None) return;
+            var topFirst = Shapes.OrderBy(s => s.Z).Where(s => (down ? s.MouseDown : s.MouseMove) != null).Reverse().ToList();
             int steps = Math.Max(Math.Abs(e.X - at.X), Math.Abs(e.Y - at.Y)) / 4 + 1;
             for (int k = 1; k <= steps; k++) {
                 var p = new PointF(at.X + (e.X - at.X) * k / (float)steps, at.Y + (e.Y - at.Y) * k / (float)steps);
-                var hit = Shapes.OrderBy(s => s.Z).LastOrDefault(s => (down ? s.MouseDown : s.MouseMove) != null && s.Bounds.Contains(p));
+                var hit = topFirst.FirstOrDefault(s => s.Bounds.Contains(p));
                 if (hit == null || hit == last) continue;
                 last = hit;
                 FC.FCControls.LastEventSource = hit.Name;
@@ -141,9 +142,10 @@ namespace Microsoft.SmallBasic.Library {
         // Closing a window with ExitOnClose ends the program; any other window only hides.
         protected override void OnFormClosing(FormClosingEventArgs e) {
             base.OnFormClosing(e);
-            if (ExitOnClose && !CancelClose && !NoClose) Environment.Exit(0);
+            bool stays = CancelClose || NoClose;
+            if (ExitOnClose && !stays) Environment.Exit(0);
             e.Cancel = true;
-            if (!CancelClose && !NoClose) Hide();
+            if (!stays) Hide();
         }
     }
 
