@@ -340,7 +340,7 @@ internal sealed class _SmallBasicProgram {
         LDGraphicsWindow.ShowInTaskbar = "False";
         LDGraphicsWindow.ExitOnClose = "False";
         LDGraphicsWindow.CancelClose = "False";
-        LDGraphicsWindow.ExitButtonMode("Hilfe", "Disabled");
+        LDGraphicsWindow.ExitButtonMode("Help", "Disabled");
         GraphicsWindow.BackgroundColor = "WhiteSmoke";
         GraphicsWindow.PenColor = "Black";
         helpbox = LDControls.AddRichTextBox(600, 313);
@@ -413,7 +413,7 @@ internal sealed class _SmallBasicProgram {
         LDControls.ProgressBarValue(loadsaveprogressbar, 0);
     }
     internal static void refreshsaveloadprogressbar() {
-        LDWindows.Active = 4;
+        LDWindows.CurrentID = 4;
         if ((save == 1)) {
             Shapes.SetText(loadsavetext, ("Saving Level: " 
                             + (i + ("/" + Array.GetItemCount(levelnrlist)))));
@@ -434,6 +434,7 @@ internal sealed class _SmallBasicProgram {
                                 + " %"));
             }
         }
+        LDWindows.CurrentID = 1;
     }
     internal static void btnclick() {
         if ((Controls.LastClickedButton == colorareabtn)) {
@@ -681,7 +682,7 @@ internal sealed class _SmallBasicProgram {
                         deleteall();
                         // Clears stored rows for every level before new data is read in.
                         for (y = 1; (y <= (playfieldheight * levelcount)); y = (y + 1)) {
-                            for (x = 1; (x <= playfieldwidth); x = (x + 1)) {
+                            for (x = 1; (x <= levelcount); x = (x + 1)) {
                                 leveldata = Primitive.SetArrayValue(Primitive.SetArrayValue("", leveldata[x], y), leveldata, x);
                             }
                         }
@@ -713,8 +714,8 @@ internal sealed class _SmallBasicProgram {
                             firstrow = 0;
                             secondrow = 0;
                             // Scans from the top of the file for the first line of this level and
-                            // stops at the first line that belongs to the next level or carries no
-                            // level number; the line before that is this level's last row.
+                            // stops at the first line that belongs to the next level or lies past
+                            // the file's end; the line before that is this level's last row.
                             while ((allrowsfound == 0)) {
                                 currentrow = (currentrow + 1);
                                 rowstring = File.ReadLine(filepath, currentrow);
@@ -729,7 +730,7 @@ internal sealed class _SmallBasicProgram {
                                 }
                                 else {
                                     if (Primitive.op_Or(((levelnr + 1) == levelnrtest), 
-                                                (levelnrtest == ""))) {
+                                                (currentrow > lastline))) {
                                         if ((secondrowfound != 1)) {
                                             lastrow = (currentrow - 1);
                                             secondrowfound = 1;
@@ -829,6 +830,7 @@ internal sealed class _SmallBasicProgram {
                     }
                     if ((currentlevel == 0)) {
                         currentlevel = 1;
+                        LDControls.ComboBoxSelect(levelnrbox, currentlevel);
                     }
                     loadleveldatafromarray();
                 }

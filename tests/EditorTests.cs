@@ -241,10 +241,12 @@ public class EditorTests {
         string path = Path.Combine(folder, "again.lev");
         Start("5", "5");
         PaintTwoLevels();
+        Levels.SelectedIndex = 0;
+        Press(1, 3, MouseButtons.Right);
         Click("savebtn", path);
         Click("newbtn");
         Click("loadbtn", path);
-        Assert.Equal(new[] { Wall, Wall, White }, new[] { Cell(1, 1), Cell(1, 5), Cell(2, 3) });
+        Assert.Equal(new[] { Wall, White, Wall, White }, new[] { Cell(1, 1), Cell(1, 3), Cell(1, 5), Cell(2, 3) });
         Levels.SelectedIndex = 1;
         Assert.Equal(new[] { Color, Color, Wall }, new[] { Cell(1, 1), Cell(1, 5), Cell(2, 3) });
     });
