@@ -16,7 +16,6 @@ namespace LitDev {
             return Sb.Windows.Count - 1;
         }
         public static Primitive CurrentID { set { Sb.Current = (int)value.Number; } }
-        public static Primitive Active { set { Sb.Windows[(int)value.Number].Activate(); } }
     }
 
     public static class LDGraphicsWindow {
